@@ -1,9 +1,15 @@
 /*
  * Validates SMS settings for the Taobao provider, which, unlike the Aliyun path, also requires a
  * server URL. SetConfig returns the first missing setting as a code from 2001 to 2004, or 0 when
- * all are present, and keeps the configuration either way. SendSMS returns an APIResult whose
- * default is success.
+ * all are present, and keeps the configuration either way. SendSMS posts the message to the TOP
+ * gateway at smsserverurl: 0 when it is delivered, 2010 when the call fails or is refused.
  */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
 using Us.Core.FrameWork;
 using Us.Core.FrameWork.Resources;
 using Us.Core.FrameWork.Utils;
@@ -63,6 +69,22 @@ namespace Us.Core.Ext.Phone
             apiResult.msg = KRF_Ext.Ext_SMSSentSuccess;
             try
             {
+                // TOP call: every parameter but sign, in name order, between two secrets, signed with md5.
+                var para = new SortedDictionary<string, string>(StringComparer.Ordinal)
+                {
+                    { "method", "alibaba.aliqin.fc.sms.num.send" }, { "app_key", _config.smsappkey },
+                    { "timestamp", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "format", "json" }, { "v", "2.0" },
+                    { "sign_method", "md5" }, { "sms_type", "normal" }, { "sms_free_sign_name", _config.smsname },
+                    { "rec_num", data.phone }, { "sms_template_code", data.smstemplatecode }, { "sms_param", data.smspara }
+                };
+                string signstr = _config.smssecret + string.Concat(para.Select(p => p.Key + p.Value)) + _config.smssecret;
+                para.Add("sign", Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(signstr))));
+                using HttpClient client = new HttpClient();
+                string json = client.PostAsync(_config.smsserverurl, new FormUrlEncodedContent(para)).Result.Content.ReadAsStringAsync().Result;
+                if (json.Contains("\"error_response\""))
+                {
+                    throw new System.Exception(json);
+                }
             }
             catch (System.Exception ex)
             {
