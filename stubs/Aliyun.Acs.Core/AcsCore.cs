@@ -42,7 +42,6 @@ namespace Aliyun.Acs.Core.Http
 
     public class HttpResponse
     {
-        public int Status { get; set; }
         public byte[] Content { get; set; }
     }
 }
@@ -55,22 +54,16 @@ namespace Aliyun.Acs.Core.Exceptions
         public ClientException(string errorCode, string errorMessage, Exception inner = null)
             : base(errorCode + " : " + errorMessage, inner)
         {
-            ErrorCode = errorCode;
         }
-        public string ErrorCode { get; }
     }
 
     /// <summary>The service answered the call with an error.</summary>
     public class ServerException : Exception
     {
-        public ServerException(string errorCode, string errorMessage, string requestId)
+        public ServerException(string errorCode, string errorMessage)
             : base(errorCode + " : " + errorMessage)
         {
-            ErrorCode = errorCode;
-            RequestId = requestId;
         }
-        public string ErrorCode { get; }
-        public string RequestId { get; }
     }
 }
 
@@ -136,9 +129,9 @@ namespace Aliyun.Acs.Core
             if ((int)answer.StatusCode >= 400)
             {
                 var error = JsonNode.Parse(body);
-                throw new ServerException((string)error["Code"], (string)error["Message"], (string)error["RequestId"]);
+                throw new ServerException((string)error["Code"], (string)error["Message"]);
             }
-            return new CommonResponse { HttpResponse = new HttpResponse { Status = (int)answer.StatusCode, Content = body } };
+            return new CommonResponse { HttpResponse = new HttpResponse { Content = body } };
         }
 
         /// <summary>
