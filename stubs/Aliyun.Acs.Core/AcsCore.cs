@@ -112,7 +112,7 @@ namespace Aliyun.Acs.Core
                 ["SignatureVersion"] = "1.0",
                 ["SignatureNonce"] = Guid.NewGuid().ToString()
             };
-            query["Signature"] = Sign(request.Method + "&" + Encode("/") + "&" + Encode(Join(query)), profile.Secret);
+            query["Signature"] = Sign(request.Method.ToString(), query, profile.Secret);
 
             HttpResponseMessage answer;
             byte[] body;
@@ -135,10 +135,12 @@ namespace Aliyun.Acs.Core
         }
 
         /// <summary>
-        /// RPC signature: base64 of HMAC-SHA1 over the string to sign, keyed with secret + "&amp;".
+        /// RPC signature: base64 of HMAC-SHA1 over METHOD &amp; "%2F" &amp; the encoded, sorted query
+        /// string, keyed with secret + "&amp;".
         /// </summary>
-        public static string Sign(string stringToSign, string secret)
+        public static string Sign(string method, IEnumerable<KeyValuePair<string, string>> sortedParameters, string secret)
         {
+            string stringToSign = method + "&" + Encode("/") + "&" + Encode(Join(sortedParameters));
             using var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(secret + "&"));
             return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringToSign)));
         }
@@ -146,12 +148,12 @@ namespace Aliyun.Acs.Core
         /// <summary>
         /// The sorted, percent-encoded query string (RFC 3986: only A-Z a-z 0-9 - _ . ~ stay).
         /// </summary>
-        public static string Join(IEnumerable<KeyValuePair<string, string>> parameters)
+        private static string Join(IEnumerable<KeyValuePair<string, string>> parameters)
         {
             return string.Join("&", parameters.Select(p => Encode(p.Key) + "=" + Encode(p.Value)));
         }
 
-        public static string Encode(string value)
+        private static string Encode(string value)
         {
             return Uri.EscapeDataString(value ?? "");
         }

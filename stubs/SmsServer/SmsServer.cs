@@ -4,6 +4,7 @@
  * Start: dotnet run --project stubs/SmsServer -- PORT APPKEY SECRET SIGNNAME
  */
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -61,9 +62,8 @@ public class SmsServer
         string Answer(string code, string message) => JsonSerializer.Serialize(new { Code = code, Message = message, RequestId = requestId });
         if (query["AccessKeyId"] != appkey)
             return (404, Answer("InvalidAccessKeyId.NotFound", "Specified access key is not found."));
-        var signed = query.AllKeys.Where(k => k != "Signature").OrderBy(k => k, StringComparer.Ordinal).ToDictionary(k => k, k => query[k]);
-        string stringToSign = request.HttpMethod + "&" + DefaultAcsClient.Encode("/") + "&" + DefaultAcsClient.Encode(DefaultAcsClient.Join(signed));
-        if (query["Signature"] != DefaultAcsClient.Sign(stringToSign, secret))
+        var signed = query.AllKeys.Where(k => k != "Signature").OrderBy(k => k, StringComparer.Ordinal).Select(k => KeyValuePair.Create(k, query[k]));
+        if (query["Signature"] != DefaultAcsClient.Sign(request.HttpMethod, signed, secret))
             return (400, Answer("SignatureDoesNotMatch", "Specified signature is not matched with our calculation."));
         if (query["Action"] != "SendSms")
             return (404, Answer("InvalidAction.NotFound", "Specified api is not found, please check your url and method."));
