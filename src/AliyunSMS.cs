@@ -68,9 +68,9 @@ namespace Us.Core.Ext.Phone
             apiResult.result = 0;
             apiResult.msg = KRF_Ext.Ext_SMSSentSuccess;
 
-            // The generic data field is cast through object to the Aliyun-specific settings, which
-            // supply the region profile, endpoint domain, API version and action name.
-            Us_Core_SMS_Set_AliyunAdd config_aliyun = (Us_Core_SMS_Set_AliyunAdd)(object)this._config.data;
+            // The generic data field is cast to the Aliyun-specific settings, which supply the
+            // region profile, endpoint domain, API version and action name.
+            Us_Core_SMS_Set_AliyunAdd config_aliyun = (Us_Core_SMS_Set_AliyunAdd)_config.data;
             IClientProfile profile = DefaultProfile.GetProfile(config_aliyun.smsaliyunprofile, _config.smsappkey, _config.smssecret);
             DefaultAcsClient client = new DefaultAcsClient(profile);
             CommonRequest request = new CommonRequest();

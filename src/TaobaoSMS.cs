@@ -83,10 +83,10 @@ namespace Us.Core.Ext.Phone
                 string json = client.PostAsync(_config.smsserverurl, new FormUrlEncodedContent(para)).Result.Content.ReadAsStringAsync().Result;
                 if (json.Contains("\"error_response\""))
                 {
-                    throw new System.Exception(json);
+                    throw new Exception(json);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 apiResult.result = 2010;
                 apiResult.msg = KRF_Ext.Ext_SMSSendError;
